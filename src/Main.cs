@@ -1,0 +1,99 @@
+using SAMQ2.Agent.Common;
+using System;
+using System.Windows.Forms;
+
+namespace SAMQ2.Agent
+{
+    public partial class Main : Form
+    {
+        public Main()
+        {
+            InitializeComponent();
+        }
+
+        protected override CreateParams CreateParams
+        {
+            get
+            {
+                CreateParams createParams = base.CreateParams;
+                // Extra window style bits are OR-ed into the base ones, so the existing styles are
+                // kept.
+                createParams.ExStyle |= 128;
+                return createParams;
+            }
+        }
+
+        private void Main_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            // Only a user or Task Manager close is turned into a hide. Closing this main form
+            // would end the ApplicationContext, and with it the tray agent.
+            if (e.CloseReason != CloseReason.UserClosing && e.CloseReason != CloseReason.TaskManagerClosing)
+            {
+                return;
+            }
+            e.Cancel = true;
+            base.Hide();
+        }
+
+        private void Main_Load(object sender, EventArgs e)
+        {
+            Display();
+            Microsoft.Win32.SystemEvents.TimeChanged += time_Changed;
+        }
+
+        public void Display()
+        {
+            try
+            {
+                // The minimum X and Y start at 0, so only screens at negative coordinates move the
+                // origin.
+                int num = 0;
+                int num2 = 0;
+                int num3 = 0;
+                int num4 = 0;
+                int num5 = 0;
+                int num6 = 0;
+                Screen[] allScreens = Screen.AllScreens;
+                foreach (Screen screen in allScreens)
+                {
+                    // Widths and heights are both summed. For two 1920x1080 screens with the
+                    // second at X=-1920, the form gets a size of 3840x2160 and a location of
+                    // (-1920, 0).
+                    num += screen.Bounds.Width;
+                    num2 += screen.Bounds.Height;
+                    if (num3 > screen.Bounds.X)
+                    {
+                        num3 = screen.Bounds.X;
+                    }
+                    if (num4 > screen.Bounds.Y)
+                    {
+                        num4 = screen.Bounds.Y;
+                    }
+                    if (screen.Bounds.X < 0)
+                    {
+                        num5 += screen.Bounds.Width;
+                    }
+                    if (screen.Bounds.Y < 0)
+                    {
+                        num6 += screen.Bounds.Height;
+                    }
+                }
+                base.Width = num;
+                base.Height = num2;
+                CenterToScreen();
+                // This location overrides the centring just done.
+                base.Location = new System.Drawing.Point(num3, num4);
+            }
+            catch (System.Exception ex)
+            {
+                NLog.LogManager.GetCurrentClassLogger().Trace("Main Display Exception : " + ex.Message);
+            }
+        }
+
+        private void time_Changed(object sender, System.EventArgs e)
+        {
+            // A clock change wakes whatever is waiting on sleepSignal.
+            GlobalParam.shared.sleepSignal.Set();
+        }
+    }
+}
