@@ -50,6 +50,30 @@ namespace SAMQ2.Agent
 				DisplayLoginForm(null, null);
 				return;
 			}
+			string text = RequestUserInfo();
+			// An empty reply and a non-zero code are both handled as an unknown user, and the
+			// login form is shown.
+			if (string.IsNullOrEmpty(text))
+			{
+				DisplayLoginForm(null, null);
+				return;
+			}
+			JObject jObject = JObject.Parse(text);
+			if (((JToken)jObject["code"]).Value<int>() != 0)
+			{
+				DisplayLoginForm(null, null);
+			}
+			else
+			{
+				// User info must be loaded before Worker starts.
+				GlobalParam.shared.userInfo.SetUserInfo(jObject);
+				LogManager.GetCurrentClassLogger().Trace("Worker 실행");
+				Worker.shared.Start();
+			}
+		}
+
+		public string RequestUserInfo()
+		{
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary["url"] = $"{ConfigurationManager.AppSettings["server_url"]}/handler.aspx";
 			object obj = dictionary;
@@ -79,26 +103,7 @@ namespace SAMQ2.Agent
 			string arg = CommonHelper.Encrypt2(JsonConvert.SerializeObject(dictionary2), GlobalParam.shared.agent_cipher_key).Replace("+", "%2B").Replace("=", "%3D");
 			stringBuilder.Append($"&ep={arg}");
 			((IDictionary<string, object>)obj)["postData"] = stringBuilder.ToString();
-			string text = CommonHelper.RequestWebPage((Dictionary<string, object>)obj);
-			// An empty reply and a non-zero code are both handled as an unknown user, and the
-			// login form is shown.
-			if (string.IsNullOrEmpty(text))
-			{
-				DisplayLoginForm(null, null);
-				return;
-			}
-			JObject jObject = JObject.Parse(text);
-			if (((JToken)jObject["code"]).Value<int>() != 0)
-			{
-				DisplayLoginForm(null, null);
-			}
-			else
-			{
-				// User info must be loaded before Worker starts.
-				GlobalParam.shared.userInfo.SetUserInfo(jObject);
-				LogManager.GetCurrentClassLogger().Trace("Worker 실행");
-				Worker.shared.Start();
-			}
+			return CommonHelper.RequestWebPage((Dictionary<string, object>)obj);
 		}
 
         public void DisplayLoginForm(object sender, EventArgs e)
@@ -285,7 +290,7 @@ namespace SAMQ2.Agent
 			});
 			int num = Convert.ToInt32(array[0]) * 1000000 + Convert.ToInt32(array[1]) * 10000 + Convert.ToInt32(array[2]) * 100 + Convert.ToInt32(array[3]);
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary["url"] = $"{ConfigurationManager.AppSettings["server_url"]}/handler";
+			dictionary["url"] = $"{ConfigurationManager.AppSettings["server_url"]}/handler.aspx";
 			object obj = dictionary;
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append("cmd=GetVersion");
