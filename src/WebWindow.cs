@@ -11,15 +11,13 @@ namespace SAMQ2.Agent
     [ComVisible(true)]
     public class WebWindow : Form
     {
-        public WebBrowser browser;
-
         public WebWindow(string name, string url, string title)
         {
             Name = name;
             Text = title;
             Icon = Resources.tray_icon;
             ClientSize = new Size(800, 600);
-            browser = new WebBrowser { Dock = DockStyle.Fill, ObjectForScripting = this };
+            WebBrowser browser = new WebBrowser { Dock = DockStyle.Fill, ObjectForScripting = this };
             Controls.Add(browser);
             browser.Navigate($"{ConfigurationManager.AppSettings["server_url"]}/{url}");
         }
