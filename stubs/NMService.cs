@@ -13,7 +13,6 @@ namespace Stubs
         [OperationContract] bool IsAlive();
         [OperationContract] string GetRegistry(string key, string targetKey, string targetValue);
         [OperationContract] bool SetRegistry(string rootKey, string targetKey, string targetValue, object data, string valueKind);
-        [OperationContract] bool DeleteRegistry(string rootKey, string targetKey, string targetValue);
         [OperationContract] bool KillProcess(string process_name);
     }
 
@@ -52,15 +51,6 @@ namespace Stubs
             {
                 registryKey.SetValue(targetValue, data, (RegistryValueKind)Enum.Parse(typeof(RegistryValueKind), valueKind));
                 return true;
-            }
-        }
-
-        public bool DeleteRegistry(string rootKey, string targetKey, string targetValue)
-        {
-            using (RegistryKey registryKey = Hive(rootKey).OpenSubKey(targetKey, true))
-            {
-                registryKey?.DeleteValue(targetValue, false);
-                return registryKey != null;
             }
         }
 

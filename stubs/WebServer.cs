@@ -67,12 +67,7 @@ namespace Stubs
                 request.Merge(JObject.Parse(CommonHelper.Decrypt2(form["ep"], GlobalParam.shared.agent_cipher_key) ?? "{}"));
             }
             Console.WriteLine($"{cmd} {request.ToString(Formatting.None)}");
-            JObject reply;
-            lock (data)
-            {
-                reply = Handle(cmd, request);
-            }
-            byte[] bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
+            byte[] bytes = Encoding.UTF8.GetBytes(Handle(cmd, request).ToString(Formatting.None));
             context.Response.ContentType = "application/json; charset=utf-8";
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();

@@ -21,7 +21,7 @@ namespace SAMQ2.Agent.Common
         {
             company_no = (string)json["company_no"];
             user_no = (string)json["user_no"];
-            auth_list = json["auth_list"]?.ToObject<List<string>>() ?? new List<string>();
+            auth_list = json["auth_list"].ToObject<List<string>>();
             agent_deletable_yn = (string)json["agent_deletable_yn"];
         }
     }
