@@ -192,10 +192,8 @@ namespace SAMQ2.Agent
 			{
 				m_trayIcon.ContextMenu.MenuItems.Add(new MenuItem("삭제", DisplayRemoveProgramForm));
 			}
-			m_trayIcon.DoubleClick += delegate
-			{
-				DisplayUser(null, null);
-			};
+			m_trayIcon.DoubleClick -= DisplayUser;
+			m_trayIcon.DoubleClick += DisplayUser;
 		}
 
 		public void SetOfflineMode()
@@ -233,8 +231,8 @@ namespace SAMQ2.Agent
 
 		public void SetOnlineMode()
 		{
-			// This runs before the flag changes, so when it is called from offline mode it still
-			// builds the empty offline menu.
+			// From offline mode this still builds the empty menu; the full one is built once the
+			// flag changes below.
 			MakeMenu();
 			if (m_isOnlineMode)
 			{
@@ -278,6 +276,7 @@ namespace SAMQ2.Agent
 			GlobalParam.shared.userInfo.heartbeat_interval = GlobalParam.shared.userInfo.default_interval;
 			GlobalParam.shared.sleepSignal.Set();
 			m_isOnlineMode = true;
+			MakeMenu();
 		}
 
 		private bool HasNewAgentVersion()

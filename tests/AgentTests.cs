@@ -173,6 +173,19 @@ namespace SAMQ2.Agent.Tests
         }
 
         [Fact]
+        public void BackOnline_BuildsFullMenu_WithoutAnotherRound()
+        {
+            using (Agent agent = new Agent())
+            {
+                Agent.Until(() => agent.Menu() == full_menu);
+                Worker.shared.Stop();
+                Agent.Until(() => { agent.context.SetOfflineMode(); return agent.Menu() == ""; });
+                agent.context.SetOnlineMode();
+                Assert.Equal(full_menu, agent.Menu());
+            }
+        }
+
+        [Fact]
         public void UserDroppedByServer_ResetsLogin()
         {
             using (Agent agent = new Agent())

@@ -137,6 +137,7 @@ namespace SAMQ2.Agent.Common
             {
                 if (try_count > 0)
                 {
+                    e.Response?.Close();
                     Thread.Sleep(1000);
                     return RequestWebPage(param, try_count -= 1);
                 }

@@ -43,6 +43,7 @@ namespace SAMQ2.Agent.Common
                         netTcp.ReaderQuotas.MaxArrayLength = 10000;
 
                         EndpointAddress ep = new EndpointAddress("net.tcp://localhost:18094/NMService");
+                        m_service?.Abort();
                         m_service = new NMServiceClient(netTcp, ep);
                         m_service.Open();
                     }
