@@ -44,6 +44,7 @@ namespace Stubs
 
         public void Stop()
         {
+            m_listener.Stop();
             m_listener.Close();
         }
 

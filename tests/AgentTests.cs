@@ -35,7 +35,8 @@ namespace SAMQ2.Agent.Tests
         private static Process StartUpdater()
         {
             string path = Path.Combine(Path.GetTempPath(), "SAMQ2.Updater");
-            File.Copy("/bin/sleep", path, true);
+            File.Delete(path);
+            File.Copy("/bin/sleep", path);
             return Process.Start(path, "60");
         }
 

@@ -93,6 +93,11 @@ namespace SAMQ2.Agent.Tests
         public void Dispose()
         {
             Worker.shared.Stop();
+            // The connection notice has its own thread and message loop; it ends with the agent.
+            foreach (Form notice in Application.OpenForms.OfType<Form>().Where(f => f.Text == "SAMQ").ToList())
+            {
+                notice.Invoke(new Action(notice.Close));
+            }
             OnUi(() =>
             {
                 foreach (Form form in Application.OpenForms.OfType<WebWindow>().ToList())
@@ -101,7 +106,11 @@ namespace SAMQ2.Agent.Tests
                 }
                 context.ExitThread();
             });
-            m_ui.Join();
+            // Mono now and then loses the quit message of ExitThread; ask again until the loop ends.
+            while (!m_ui.Join(1000))
+            {
+                context.MainForm.BeginInvoke(new Action(Application.ExitThread));
+            }
             Thread.Sleep(100);
         }
     }
