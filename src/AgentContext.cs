@@ -59,7 +59,7 @@ namespace SAMQ2.Agent
 				return;
 			}
 			JObject jObject = JObject.Parse(text);
-			if (((JToken)jObject["code"]).Value<int>() != 0)
+			if (jObject["code"].Value<int>() != 0)
 			{
 				DisplayLoginForm(null, null);
 			}
@@ -76,7 +76,6 @@ namespace SAMQ2.Agent
 		{
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary["url"] = $"{ConfigurationManager.AppSettings["server_url"]}/handler.aspx";
-			object obj = dictionary;
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append("cmd=GetAgentUserInfo");
 			Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
@@ -95,15 +94,14 @@ namespace SAMQ2.Agent
 			}
 			dictionary2["user_no"] = user_no;
 			// The time is sent without a time zone or offset, in the form yyyy-MM-ddTHH:mm:ss.
-			string value = GlobalParam.shared.userInfo.current_time.ToString("yyyy-MM-ddTHH:mm:ss");
-			dictionary2["request_date"] = value;
+			dictionary2["request_date"] = GlobalParam.shared.userInfo.current_time.ToString("yyyy-MM-ddTHH:mm:ss");
 			// The encrypted text is sent in a form-encoded body, where a literal "+" would decode
 			// as a space and "=" would split the pair, so both are percent-escaped after
 			// encryption.
 			string arg = CommonHelper.Encrypt2(JsonConvert.SerializeObject(dictionary2), GlobalParam.shared.agent_cipher_key).Replace("+", "%2B").Replace("=", "%3D");
 			stringBuilder.Append($"&ep={arg}");
-			((IDictionary<string, object>)obj)["postData"] = stringBuilder.ToString();
-			return CommonHelper.RequestWebPage((Dictionary<string, object>)obj);
+			dictionary["postData"] = stringBuilder.ToString();
+			return CommonHelper.RequestWebPage(dictionary);
 		}
 
         public void DisplayLoginForm(object sender, EventArgs e)
@@ -255,8 +253,7 @@ namespace SAMQ2.Agent
 					Process[] processesByName = Process.GetProcessesByName("SAMQ2.Updater");
 					if (processesByName.Length != 0)
 					{
-						Process[] array = processesByName;
-						foreach (Process process in array)
+						foreach (Process process in processesByName)
 						{
 							process.Kill();
 						}
@@ -283,30 +280,26 @@ namespace SAMQ2.Agent
 		{
 			// This reads the version of SAMQ2.Agent.exe on disk next to the entry assembly, not
 			// the running assembly.
-			string[] array = AssemblyName.GetAssemblyName(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "SAMQ2.Agent.exe")).Version.ToString().Split(new char[1]
-			{
-				'.'
-			});
+			string[] array = AssemblyName.GetAssemblyName(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "SAMQ2.Agent.exe")).Version.ToString().Split('.');
 			int num = Convert.ToInt32(array[0]) * 1000000 + Convert.ToInt32(array[1]) * 10000 + Convert.ToInt32(array[2]) * 100 + Convert.ToInt32(array[3]);
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary["url"] = $"{ConfigurationManager.AppSettings["server_url"]}/handler.aspx";
-			object obj = dictionary;
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append("cmd=GetVersion");
 			stringBuilder.Append("&module=SAMQ2.Agent");
-			((IDictionary<string, object>)obj)["postData"] = stringBuilder.ToString();
-			string text = CommonHelper.RequestWebPage((Dictionary<string, object>)obj);
+			dictionary["postData"] = stringBuilder.ToString();
+			string text = CommonHelper.RequestWebPage(dictionary);
 			if (string.IsNullOrEmpty(text))
 			{
 				return false;
 			}
 			JObject jObject = JObject.Parse(text);
-			if (((JToken)jObject["code"]).Value<int>() != 0)
+			if (jObject["code"].Value<int>() != 0)
 			{
-				LogManager.GetCurrentClassLogger().Trace($"업데이터 오류 코드 : {((JToken)jObject["code"]).Value<int>()}");
+				LogManager.GetCurrentClassLogger().Trace($"업데이터 오류 코드 : {jObject["code"].Value<int>()}");
 				return false;
 			}
-			int num2 = ((JToken)jObject["agentVersion"]).Value<int>();
+			int num2 = jObject["agentVersion"].Value<int>();
 			// An equal or older server version means there is nothing to update.
 			if (num2 <= num)
 			{

@@ -32,7 +32,7 @@ namespace SAMQ2.Agent
                 return;
             }
             e.Cancel = true;
-            base.Hide();
+            Hide();
         }
 
         private void Main_Load(object sender, EventArgs e)
@@ -78,11 +78,11 @@ namespace SAMQ2.Agent
                         num6 += screen.Bounds.Height;
                     }
                 }
-                base.Width = num;
-                base.Height = num2;
+                Width = num;
+                Height = num2;
                 CenterToScreen();
                 // This location overrides the centring just done.
-                base.Location = new System.Drawing.Point(num3, num4);
+                Location = new System.Drawing.Point(num3, num4);
             }
             catch (System.Exception ex)
             {

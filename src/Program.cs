@@ -22,14 +22,13 @@ namespace SAMQ2.Agent
             {
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
                 dictionary["url"] = $"{ConfigurationManager.AppSettings["server_url"]}/handler.aspx";
-                object obj = dictionary;
                 StringBuilder stringBuilder = new StringBuilder();
                 stringBuilder.Append("cmd=DeleteAgent");
                 stringBuilder.Append("&company_no=" + CommonHelper.GetRegistry("company_no"));
                 stringBuilder.Append("&computer_no=" + CommonHelper.GetRegistry("computer_no"));
                 stringBuilder.Append("&user_no=" + CommonHelper.GetRegistry("user_no"));
-                ((IDictionary<string, object>)obj)["postData"] = stringBuilder.ToString();
-                CommonHelper.RequestWebPage((Dictionary<string, object>)obj);
+                dictionary["postData"] = stringBuilder.ToString();
+                CommonHelper.RequestWebPage(dictionary);
             }
             else
             {
