@@ -50,15 +50,15 @@ namespace SAMQ2.Agent
 				DisplayLoginForm(null, null);
 				return;
 			}
-			string text = RequestUserInfo();
+			string reply = RequestUserInfo();
 			// An empty reply and a non-zero code are both handled as an unknown user, and the
 			// login form is shown.
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(reply))
 			{
 				DisplayLoginForm(null, null);
 				return;
 			}
-			JObject jObject = JObject.Parse(text);
+			JObject jObject = JObject.Parse(reply);
 			if (jObject["code"].Value<int>() != 0)
 			{
 				DisplayLoginForm(null, null);
@@ -78,7 +78,7 @@ namespace SAMQ2.Agent
 			dictionary["url"] = $"{ConfigurationManager.AppSettings["server_url"]}/handler.aspx";
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append("cmd=GetAgentUserInfo");
-			Dictionary<string, object> dictionary2 = new Dictionary<string, object>();
+			Dictionary<string, object> epParam = new Dictionary<string, object>();
 			// Values already held in memory win, and the registry is the fallback for each id on
 			// its own.
 			string company_no = GlobalParam.shared.userInfo.company_no;
@@ -86,20 +86,20 @@ namespace SAMQ2.Agent
 			{
 				company_no = CommonHelper.GetRegistry("company_no");
 			}
-			dictionary2["company_no"] = company_no;
+			epParam["company_no"] = company_no;
 			string user_no = GlobalParam.shared.userInfo.user_no;
 			if (string.IsNullOrEmpty(user_no))
 			{
 				user_no = CommonHelper.GetRegistry("user_no");
 			}
-			dictionary2["user_no"] = user_no;
+			epParam["user_no"] = user_no;
 			// The time is sent without a time zone or offset, in the form yyyy-MM-ddTHH:mm:ss.
-			dictionary2["request_date"] = GlobalParam.shared.userInfo.current_time.ToString("yyyy-MM-ddTHH:mm:ss");
+			epParam["request_date"] = GlobalParam.shared.userInfo.current_time.ToString("yyyy-MM-ddTHH:mm:ss");
 			// The encrypted text is sent in a form-encoded body, where a literal "+" would decode
 			// as a space and "=" would split the pair, so both are percent-escaped after
 			// encryption.
-			string arg = CommonHelper.Encrypt2(JsonConvert.SerializeObject(dictionary2), GlobalParam.shared.agent_cipher_key).Replace("+", "%2B").Replace("=", "%3D");
-			stringBuilder.Append($"&ep={arg}");
+			string ep = CommonHelper.Encrypt2(JsonConvert.SerializeObject(epParam), GlobalParam.shared.agent_cipher_key).Replace("+", "%2B").Replace("=", "%3D");
+			stringBuilder.Append($"&ep={ep}");
 			dictionary["postData"] = stringBuilder.ToString();
 			return CommonHelper.RequestWebPage(dictionary);
 		}
@@ -115,15 +115,15 @@ namespace SAMQ2.Agent
             try
             {
                 LogManager.GetCurrentClassLogger().Info("Uninstall 실행");
-                string text = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "uninst.exe");
-                if (!File.Exists(text))
+                string uninstPath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "uninst.exe");
+                if (!File.Exists(uninstPath))
                 {
                     LogManager.GetCurrentClassLogger().Info("uninst.exe 파일이 없습니다.");
                 }
                 else
                 {
                     LogManager.GetCurrentClassLogger().Info("uninst.exe 파일 실행");
-                    Process.Start(text, "/S -nmuninstall");
+                    Process.Start(uninstPath, "/S -nmuninstall");
                 }
             }
             catch (Exception ex)
@@ -157,33 +157,33 @@ namespace SAMQ2.Agent
 			{
 				m_trayIcon.ContextMenu.MenuItems.Add(new MenuItem("스토어", DisplaySolution));
 			}
-			MenuItem menuItem = new MenuItem();
-			menuItem.Text = "옵션";
+			MenuItem optionMenuItem = new MenuItem();
+			optionMenuItem.Text = "옵션";
 			if (GlobalParam.shared.userInfo.auth_list.Contains("에이전트_옵션"))
 			{
 				// The options item is attached before its children are added, so items added to it
 				// later in this method still appear under it.
-				m_trayIcon.ContextMenu.MenuItems.Add(menuItem);
+				m_trayIcon.ContextMenu.MenuItems.Add(optionMenuItem);
 			}
-			MenuItem menuItem2 = new MenuItem();
-			menuItem2.Text = "서비스 장애 신고 리스트";
-			menuItem2.Click += delegate(object click, EventArgs eClick)
+			MenuItem optionSubItem = new MenuItem();
+			optionSubItem.Text = "서비스 장애 신고 리스트";
+			optionSubItem.Click += delegate(object click, EventArgs eClick)
 			{
 				WebWindow.Display("error_report_list", "agent/error_list.aspx", "서비스 장애신고");
 			};
 			if (GlobalParam.shared.userInfo.auth_list.Contains("에이전트_서비스장애신고리스트"))
 			{
-				menuItem.MenuItems.Add(menuItem2);
+				optionMenuItem.MenuItems.Add(optionSubItem);
 			}
-			menuItem2 = new MenuItem();
-			menuItem2.Text = "비밀번호 변경";
-			menuItem2.Click += delegate(object click, EventArgs eClick)
+			optionSubItem = new MenuItem();
+			optionSubItem.Text = "비밀번호 변경";
+			optionSubItem.Click += delegate(object click, EventArgs eClick)
 			{
 				WebWindow.Display("change_password", "agent/password.aspx", "비밀번호 변경");
 			};
 			if (GlobalParam.shared.userInfo.auth_list.Contains("에이전트_비밀번호변경"))
 			{
-				menuItem.MenuItems.Add(menuItem2);
+				optionMenuItem.MenuItems.Add(optionSubItem);
 			}
 			// Removal needs both the server flag and the permission.
 			if (GlobalParam.shared.userInfo.agent_deletable_yn == "Y" && GlobalParam.shared.userInfo.auth_list.Contains("에이전트_삭제"))
@@ -280,32 +280,32 @@ namespace SAMQ2.Agent
 		{
 			// This reads the version of SAMQ2.Agent.exe on disk next to the entry assembly, not
 			// the running assembly.
-			string[] array = AssemblyName.GetAssemblyName(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "SAMQ2.Agent.exe")).Version.ToString().Split('.');
-			int num = Convert.ToInt32(array[0]) * 1000000 + Convert.ToInt32(array[1]) * 10000 + Convert.ToInt32(array[2]) * 100 + Convert.ToInt32(array[3]);
+			string[] versionParts = AssemblyName.GetAssemblyName(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "SAMQ2.Agent.exe")).Version.ToString().Split('.');
+			int currentVersion = Convert.ToInt32(versionParts[0]) * 1000000 + Convert.ToInt32(versionParts[1]) * 10000 + Convert.ToInt32(versionParts[2]) * 100 + Convert.ToInt32(versionParts[3]);
 			Dictionary<string, object> dictionary = new Dictionary<string, object>();
 			dictionary["url"] = $"{ConfigurationManager.AppSettings["server_url"]}/handler.aspx";
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append("cmd=GetVersion");
 			stringBuilder.Append("&module=SAMQ2.Agent");
 			dictionary["postData"] = stringBuilder.ToString();
-			string text = CommonHelper.RequestWebPage(dictionary);
-			if (string.IsNullOrEmpty(text))
+			string reply = CommonHelper.RequestWebPage(dictionary);
+			if (string.IsNullOrEmpty(reply))
 			{
 				return false;
 			}
-			JObject jObject = JObject.Parse(text);
+			JObject jObject = JObject.Parse(reply);
 			if (jObject["code"].Value<int>() != 0)
 			{
 				LogManager.GetCurrentClassLogger().Trace($"업데이터 오류 코드 : {jObject["code"].Value<int>()}");
 				return false;
 			}
-			int num2 = jObject["agentVersion"].Value<int>();
+			int serverVersion = jObject["agentVersion"].Value<int>();
 			// An equal or older server version means there is nothing to update.
-			if (num2 <= num)
+			if (serverVersion <= currentVersion)
 			{
 				return false;
 			}
-			LogManager.GetCurrentClassLogger().Trace($"신규버전:{num2} 현재버전:{num}");
+			LogManager.GetCurrentClassLogger().Trace($"신규버전:{serverVersion} 현재버전:{currentVersion}");
 			return true;
 		}
 
@@ -346,11 +346,11 @@ namespace SAMQ2.Agent
 				m_trayIcon.ContextMenu.MenuItems.Add(new MenuItem("삭제", GlobalParam.shared.agentContext.DisplayRemoveProgramForm));
 				// The loop runs backward because Close removes the form from OpenForms. Forms
 				// named "Menu" are left open.
-				for (int num = Application.OpenForms.Count - 1; num >= 0; num--)
+				for (int i = Application.OpenForms.Count - 1; i >= 0; i--)
 				{
-					if (Application.OpenForms[num].Name != "Menu")
+					if (Application.OpenForms[i].Name != "Menu")
 					{
-						Application.OpenForms[num].Close();
+						Application.OpenForms[i].Close();
 					}
 				}
 				DisplayLoginForm(null, null);

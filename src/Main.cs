@@ -47,42 +47,42 @@ namespace SAMQ2.Agent
             {
                 // The minimum X and Y start at 0, so only screens at negative coordinates move the
                 // origin.
-                int num = 0;
-                int num2 = 0;
-                int num3 = 0;
-                int num4 = 0;
-                int num5 = 0;
-                int num6 = 0;
+                int totalWidth = 0;
+                int totalHeight = 0;
+                int minX = 0;
+                int minY = 0;
+                int negativeXWidth = 0;
+                int negativeYHeight = 0;
                 Screen[] allScreens = Screen.AllScreens;
                 foreach (Screen screen in allScreens)
                 {
                     // Widths and heights are both summed. For two 1920x1080 screens with the
                     // second at X=-1920, the form gets a size of 3840x2160 and a location of
                     // (-1920, 0).
-                    num += screen.Bounds.Width;
-                    num2 += screen.Bounds.Height;
-                    if (num3 > screen.Bounds.X)
+                    totalWidth += screen.Bounds.Width;
+                    totalHeight += screen.Bounds.Height;
+                    if (minX > screen.Bounds.X)
                     {
-                        num3 = screen.Bounds.X;
+                        minX = screen.Bounds.X;
                     }
-                    if (num4 > screen.Bounds.Y)
+                    if (minY > screen.Bounds.Y)
                     {
-                        num4 = screen.Bounds.Y;
+                        minY = screen.Bounds.Y;
                     }
                     if (screen.Bounds.X < 0)
                     {
-                        num5 += screen.Bounds.Width;
+                        negativeXWidth += screen.Bounds.Width;
                     }
                     if (screen.Bounds.Y < 0)
                     {
-                        num6 += screen.Bounds.Height;
+                        negativeYHeight += screen.Bounds.Height;
                     }
                 }
-                Width = num;
-                Height = num2;
+                Width = totalWidth;
+                Height = totalHeight;
                 CenterToScreen();
                 // This location overrides the centring just done.
-                Location = new System.Drawing.Point(num3, num4);
+                Location = new System.Drawing.Point(minX, minY);
             }
             catch (System.Exception ex)
             {

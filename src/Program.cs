@@ -10,7 +10,7 @@ namespace SAMQ2.Agent
 {
     internal static class Program
     {
-        public static Mutex mutext;
+        public static Mutex mutex;
 
         [STAThread]
         private static void Main(string[] args)
@@ -32,12 +32,12 @@ namespace SAMQ2.Agent
             }
             else
             {
-                bool flag;
+                bool createdNew;
                 // The named mutex allows one tray agent per session, and a second start exits
                 // silently. It stays held until Application.Run returns.
-                using (mutext = new Mutex(initiallyOwned: false, "SAMQ2.Agent", out flag))
+                using (mutex = new Mutex(initiallyOwned: false, "SAMQ2.Agent", out createdNew))
                 {
-                    if (flag)
+                    if (createdNew)
                     {
                         Application.EnableVisualStyles();
                         Application.SetCompatibleTextRenderingDefault(defaultValue: false);

@@ -30,14 +30,14 @@ namespace SAMQ2.Agent
                 try
                 {
                     LogManager.GetCurrentClassLogger().Trace("서버 조회");
-                    string text = param.agentContext.RequestUserInfo();
-                    if (string.IsNullOrEmpty(text))
+                    string reply = param.agentContext.RequestUserInfo();
+                    if (string.IsNullOrEmpty(reply))
                     {
                         param.agentContext.SetOfflineMode();
                     }
                     else
                     {
-                        JObject jObject = JObject.Parse(text);
+                        JObject jObject = JObject.Parse(reply);
                         if (jObject["code"].Value<int>() != 0)
                         {
                             param.agentContext.ResetLogin();

@@ -198,19 +198,19 @@ namespace SAMQ2.Agent.Common
                 aes.IV = new byte[16];
 
                 var encrypt = aes.CreateEncryptor(aes.Key, aes.IV);
-                byte[] xBuff = null;
+                byte[] encryptedBytes = null;
                 using (var ms = new MemoryStream())
                 {
                     using (var cs = new CryptoStream(ms, encrypt, CryptoStreamMode.Write))
                     {
-                        byte[] xXml = Encoding.UTF8.GetBytes(Input);
-                        cs.Write(xXml, 0, xXml.Length);
+                        byte[] inputBytes = Encoding.UTF8.GetBytes(Input);
+                        cs.Write(inputBytes, 0, inputBytes.Length);
                     }
 
-                    xBuff = ms.ToArray();
+                    encryptedBytes = ms.ToArray();
                 }
 
-                return Convert.ToBase64String(xBuff);
+                return Convert.ToBase64String(encryptedBytes);
             }
             catch (Exception)
             {
@@ -231,19 +231,19 @@ namespace SAMQ2.Agent.Common
                 aes.IV = new byte[16];
 
                 var decrypt = aes.CreateDecryptor();
-                byte[] encBuff = null;
+                byte[] decryptedBytes = null;
                 using (var ms = new MemoryStream())
                 {
                     using (var cs = new CryptoStream(ms, decrypt, CryptoStreamMode.Write))
                     {
-                        byte[] xXml = Convert.FromBase64String(textToDecrypt);
-                        cs.Write(xXml, 0, xXml.Length);
+                        byte[] inputBytes = Convert.FromBase64String(textToDecrypt);
+                        cs.Write(inputBytes, 0, inputBytes.Length);
                     }
 
-                    encBuff = ms.ToArray();
+                    decryptedBytes = ms.ToArray();
                 }
 
-                return Encoding.UTF8.GetString(encBuff);
+                return Encoding.UTF8.GetString(decryptedBytes);
             }
             catch
             {
