@@ -56,15 +56,24 @@ namespace SAMQ2.Agent.Tests
         public Agent()
         {
             ManualResetEvent created = new ManualResetEvent(false);
+            Exception error = null;
             m_ui = new Thread(() =>
             {
                 try { context = new AgentContext(new Main()); }
+                catch (Exception ex) { error = ex; }
                 finally { created.Set(); }
-                Application.Run(context);
+                if (error == null)
+                {
+                    Application.Run(context);
+                }
             });
             m_ui.SetApartmentState(ApartmentState.STA);
             m_ui.Start();
             created.WaitOne();
+            if (error != null)
+            {
+                throw new InvalidOperationException("The agent did not start", error);
+            }
             Until(() => context.MainForm.IsHandleCreated);
         }
 
